@@ -61,6 +61,15 @@ namespace Welririx.Billing
         private const string m_EVENTHANDLERSMoniker = "Welririx.Core.EventHandlerCollection";
 
         /// <summary>
+        /// Creates the task condition with its defaults, so that a new task has one to save.
+        /// </summary>
+        public CloseAccountsRunApplet()
+        {
+            m_CloseAccountsRunConfig = new CloseAccountsRunTaskCondition();
+            SetCloseAccountsRunTaskCondition();
+        }
+
+        /// <summary>
         /// Brings up the formula maintenance screen for selecting conditional formula for task
         /// </summary>
         public Result OnConditionFormulaPopup()
