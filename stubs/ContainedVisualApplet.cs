@@ -159,17 +159,13 @@ namespace Welririx.UI.Web.Applets
         /// </summary>
         protected object GetControlValue(string p_sDecoratedName)
         {
-            Control control;
-            m_Controls.TryGetValue(p_sDecoratedName, out control);
-            ITextControl textControl = control as ITextControl;
+            ITextControl textControl = FindTextControl(p_sDecoratedName);
             return textControl == null ? null : textControl.Text;
         }
 
         protected Result SetControlValue(string p_sDecoratedName, object p_objValue)
         {
-            Control control;
-            m_Controls.TryGetValue(p_sDecoratedName, out control);
-            ITextControl textControl = control as ITextControl;
+            ITextControl textControl = FindTextControl(p_sDecoratedName);
 
             if (textControl == null)
             {
@@ -187,6 +183,13 @@ namespace Welririx.UI.Web.Applets
         {
             string sName = m_Controls.Keys.FirstOrDefault(k => k.Contains(p_sControlID));
             return SetControlValue(sName ?? p_sControlID, p_objValue);
+        }
+
+        private ITextControl FindTextControl(string p_sDecoratedName)
+        {
+            Control control;
+            m_Controls.TryGetValue(p_sDecoratedName, out control);
+            return control as ITextControl;
         }
     }
 }

@@ -150,15 +150,20 @@ namespace Welririx.Billing.Tests
 
         private string Box(string p_sID)
         {
-            return ((ITextControl)m_Form.FindControl(p_sID)).Text;
+            return TextControl(p_sID).Text;
         }
 
         private void Fill(string p_sDays, string p_sFormula, string p_sLog, string p_sAlert)
         {
-            ((ITextControl)m_Form.FindControl("ebDaysWithoutTransactions")).Text = p_sDays;
-            ((ITextControl)m_Form.FindControl("ebConditionalFormula")).Text = p_sFormula;
-            ((ITextControl)m_Form.FindControl("ebLog")).Text = p_sLog;
-            ((ITextControl)m_Form.FindControl("ebAlert")).Text = p_sAlert;
+            TextControl("ebDaysWithoutTransactions").Text = p_sDays;
+            TextControl("ebConditionalFormula").Text = p_sFormula;
+            TextControl("ebLog").Text = p_sLog;
+            TextControl("ebAlert").Text = p_sAlert;
+        }
+
+        private ITextControl TextControl(string p_sID)
+        {
+            return (ITextControl)m_Form.FindControl(p_sID);
         }
     }
 }
