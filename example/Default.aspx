@@ -73,7 +73,7 @@
         formulaEvent.Load();
 
         DBOperativeCollection whereClause = new DBOperativeCollection();
-        whereClause.Add(new IDOperativeByCommonID("Core", "EventHandler.Event.EventKey", ComparisonOperator.EqualsField, formulaEvent.EventKey));
+        whereClause.Add(new IDOperativeByCommonID("Core", "EventHandler.Event.EventKey", ComparisonOperator.EqualTo, formulaEvent.EventKey));
         IEventHandlerCollection handlers = (IEventHandlerCollection)ServerApplication.NewComponent("Welririx.Core.EventHandlerCollection", m_Applet.CurrentUser);
         handlers.Load(whereClause);
 

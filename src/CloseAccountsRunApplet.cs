@@ -766,7 +766,7 @@ namespace Welririx.Billing
                     whereClause.Add(new IDOperativeByCommonID(
                                             "Core",
                                             "EventHandler.Event.EventKey",
-                                            ComparisonOperator.EqualsField,
+                                            ComparisonOperator.EqualTo,
                                             iWelririxEvent.EventKey));
 
                     // WHERE handler display name matches the given name

@@ -219,12 +219,14 @@ namespace Welririx.Core.Data
 
     public enum ComparisonOperator
     {
+        EqualTo,
         EqualsField,
         Like
     }
 
     /// <summary>
-    /// One condition of a where clause: the field named by the last part of the common ID compared with a value.
+    /// One condition of a where clause: the field named by the last part of the common ID compared with a value,
+    /// or with the field that the value names.
     /// </summary>
     public class IDOperativeByCommonID
     {
@@ -242,7 +244,8 @@ namespace Welririx.Core.Data
         }
 
         /// <summary>
-        /// EqualsField compares exactly; Like as SQL does, without case, '%' any run of characters and '_' any one.
+        /// EqualTo compares exactly; EqualsField compares with the field the value names, and a row without that
+        /// field does not match; Like as SQL does, without case, '%' any run of characters and '_' any one.
         /// </summary>
         internal bool Matches(DataRow p_Row)
         {
@@ -252,6 +255,11 @@ namespace Welririx.Core.Data
             {
                 string sPattern = "^" + Regex.Escape(m_sValue).Replace("%", ".*").Replace("_", ".") + "$";
                 return Regex.IsMatch(sField, sPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            }
+
+            if (m_Operator == ComparisonOperator.EqualsField)
+            {
+                return p_Row.Table.Columns.Contains(m_sValue) && sField == ServerApplication.Field(p_Row, m_sValue);
             }
 
             return sField == m_sValue;
