@@ -674,20 +674,21 @@ namespace Welririx.Billing
             // skips.
             if (p_sControlValue != NullDefault.StringDefault )
             {
-                IAlertDefinition myAlertDefnType = ServerApplication.NewComponent("Welririx.Resources.AlertDefinition", CurrentUser ) as IAlertDefinition;
-                
-                if( myAlertDefnType != null )
+                using (IAlertDefinition myAlertDefnType = ServerApplication.NewComponent("Welririx.Resources.AlertDefinition", CurrentUser ) as IAlertDefinition)
                 {
-                    myAlertDefnType.Code = p_sControlValue;
-                    retCode = myAlertDefnType.LoadByID();
+                    if( myAlertDefnType != null )
+                    {
+                        myAlertDefnType.Code = p_sControlValue;
+                        retCode = myAlertDefnType.LoadByID();
 
-                    if( retCode.IsSuccess && !retCode.IsNoDataFound )
-                    {
-                        AlertKey = myAlertDefnType.AlertDefnKey;
-                    }
-                    else
-                    {
-                        retCode += ShowErrorMessage(m_iInvalidAlert, "InvalidAlert");
+                        if( retCode.IsSuccess && !retCode.IsNoDataFound )
+                        {
+                            AlertKey = myAlertDefnType.AlertDefnKey;
+                        }
+                        else
+                        {
+                            retCode += ShowErrorMessage(m_iInvalidAlert, "InvalidAlert");
+                        }
                     }
                 }
             }
