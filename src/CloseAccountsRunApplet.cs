@@ -57,7 +57,7 @@ namespace Welririx.Billing
         private const string m_FormulaEditorPopupMoniker = "Welririx.EventMaintenance.FormulaPopupApplet";
         private const string m_AccountLogEditBox = "ebLog";
         private const string m_AccountAlertEditBox = "ebAlert";
-        private const string m_HANSENEVENTMoniker = "Welririx.Core.WelririxEvent";
+        private const string m_WELRIRIXEVENTMoniker = "Welririx.Core.WelririxEvent";
         private const string m_EVENTHANDLERSMoniker = "Welririx.Core.EventHandlerCollection";
 
         /// <summary>
@@ -748,7 +748,7 @@ namespace Welririx.Billing
             p_sDisplayName = NullDefault.StringDefault;
             
             // Both components are created with the passed user, not taken from the applet.
-            IWelririxEvent iWelririxEvent = ServerApplication.NewComponent(m_HANSENEVENTMoniker, objAccessUser) as IWelririxEvent;
+            IWelririxEvent iWelririxEvent = ServerApplication.NewComponent(m_WELRIRIXEVENTMoniker, objAccessUser) as IWelririxEvent;
             IEventHandlerCollection iEventHandlerLst = ServerApplication.NewComponent(m_EVENTHANDLERSMoniker, objAccessUser) as IEventHandlerCollection;
 
             if (iWelririxEvent != null)
