@@ -50,7 +50,7 @@ namespace Welririx.Billing
         private const string m_EVTNAME = "ConditionFormula";
 
 	    // SV names
-        private const string m_SVCLOSEACCOUNTSRUNTASKKCONDITION = "CloseAccountsRunTaskCondition";
+        private const string m_SVCLOSEACCOUNTSRUNTASKCONDITION = "CloseAccountsRunTaskCondition";
         private const string m_DaysWithoutTransactionsEditBox = "ebDaysWithoutTransactions";
         private const string m_ConditionalFormulaEditBox = "ebConditionalFormula";
         private const string m_HiddenConditionalFormulaEditBox = "ebHiddenConditionalFormulaKey";
@@ -132,7 +132,7 @@ namespace Welririx.Billing
 
                 // The config is always read back from state rather than the field, so the XML
                 // reflects what was last saved there.
-                retCode = GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKKCONDITION, out m_CloseAccountsRunConfig);
+                retCode = GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKCONDITION, out m_CloseAccountsRunConfig);
 
                 if (retCode.IsSuccess)
                 {
@@ -164,7 +164,7 @@ namespace Welririx.Billing
                     m_CloseAccountsRunConfig = (CloseAccountsRunTaskCondition)serializer.Deserialize(XmlReader.Create(sr, settings));
                 }
 
-                SaveStateValue(m_SVCLOSEACCOUNTSRUNTASKKCONDITION, m_CloseAccountsRunConfig);
+                SaveStateValue(m_SVCLOSEACCOUNTSRUNTASKCONDITION, m_CloseAccountsRunConfig);
             }
         }
 
@@ -186,7 +186,7 @@ namespace Welririx.Billing
         protected override void CleanUpStateSettings()
         {
             base.CleanUpStateSettings();
-	        ClearStateValue(m_SVCLOSEACCOUNTSRUNTASKKCONDITION);
+	        ClearStateValue(m_SVCLOSEACCOUNTSRUNTASKCONDITION);
         }
 
 
@@ -257,7 +257,7 @@ namespace Welririx.Billing
                 
                 // The reset config is written to state at once so later reads through
                 // GetCloseAccountsRunStateValue see it.
-                SaveStateValue(m_SVCLOSEACCOUNTSRUNTASKKCONDITION, m_CloseAccountsRunConfig);
+                SaveStateValue(m_SVCLOSEACCOUNTSRUNTASKCONDITION, m_CloseAccountsRunConfig);
             }
             else
             {
@@ -312,7 +312,7 @@ namespace Welririx.Billing
             // Controls are read first so the returned condition reflects the current form, then it
             // is re-read from the state that step saved.
             retCode = GetControlValues();
-            retCode += GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKKCONDITION, out m_CloseAccountsRunConfig);
+            retCode += GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKCONDITION, out m_CloseAccountsRunConfig);
 
             // On any failure the caller gets a null condition together with the error result.
             if (retCode.IsSuccess)
@@ -331,7 +331,7 @@ namespace Welririx.Billing
         {
             Result retCode = Result.Success;
 
-            retCode = GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKKCONDITION, out m_CloseAccountsRunConfig);
+            retCode = GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKCONDITION, out m_CloseAccountsRunConfig);
 
             // iValue is reused by the days and formula-key reads below, so each read must
             // overwrite it before use.
@@ -418,7 +418,7 @@ namespace Welririx.Billing
             // State is written only when every field passed, so a partial edit is never persisted.
             if( retCode.IsSuccess )
             {
-                SaveStateValue(m_SVCLOSEACCOUNTSRUNTASKKCONDITION, m_CloseAccountsRunConfig);
+                SaveStateValue(m_SVCLOSEACCOUNTSRUNTASKCONDITION, m_CloseAccountsRunConfig);
             }
 
             return retCode;
@@ -509,7 +509,7 @@ namespace Welririx.Billing
         {
             Result retCode = Result.Success;
 
-            retCode = GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKKCONDITION, out m_CloseAccountsRunConfig);
+            retCode = GetCloseAccountsRunStateValue( m_SVCLOSEACCOUNTSRUNTASKCONDITION, out m_CloseAccountsRunConfig);
 
             if (retCode.IsSuccess && m_CloseAccountsRunConfig != null)
             {
