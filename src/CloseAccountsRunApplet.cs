@@ -336,7 +336,6 @@ namespace Welririx.Billing
             // iValue is reused by the days and formula-key reads below, so each read must
             // overwrite it before use.
             int iValue = NullDefault.IntDefault;
-            bool bValue = NullDefault.BoolDefault;
                        
             // Fields are processed in a fixed order and the first failure stops the rest, leaving
             // later fields at their previous values.

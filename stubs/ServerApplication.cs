@@ -16,7 +16,6 @@ namespace Welririx.Core
     {
         public const int IntDefault = int.MinValue;
         public const string StringDefault = "";
-        public const bool BoolDefault = false;
     }
 
     /// <summary>
