@@ -596,13 +596,13 @@ namespace Welririx.Billing
             return retCode;
         }
         
+        /// <summary>
+        /// Values used as result codes in error results from this applet.
+        /// </summary>
         private struct AppletResultCodes
         {
                      //                                                       f - FATAL; W - WARNING; i - INFO
             public const long NULLComponent =                                     0;  // fW
-            /// <summary>
-            /// Values used as result codes in error results from this applet.
-            /// </summary>
             public const long NOTFOUNDControl =                                   1;  // fW
             public static long FAILLoad =                                         3;  // fW
         }
