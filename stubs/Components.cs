@@ -220,13 +220,11 @@ namespace Welririx.Core.Data
     public enum ComparisonOperator
     {
         EqualTo,
-        EqualsField,
         Like
     }
 
     /// <summary>
-    /// One condition of a where clause: the field named by the last part of the common ID compared with a value,
-    /// or with the field that the value names.
+    /// One condition of a where clause: the field named by the last part of the common ID compared with a value.
     /// </summary>
     public class IDOperativeByCommonID
     {
@@ -244,8 +242,7 @@ namespace Welririx.Core.Data
         }
 
         /// <summary>
-        /// EqualTo compares exactly; EqualsField compares with the field the value names, and a row without that
-        /// field does not match; Like as SQL does, without case, '%' any run of characters and '_' any one.
+        /// EqualTo compares exactly; Like as SQL does, without case, '%' any run of characters and '_' any one.
         /// </summary>
         internal bool Matches(DataRow p_Row)
         {
@@ -255,11 +252,6 @@ namespace Welririx.Core.Data
             {
                 string sPattern = "^" + Regex.Escape(m_sValue).Replace("%", ".*").Replace("_", ".") + "$";
                 return Regex.IsMatch(sField, sPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            }
-
-            if (m_Operator == ComparisonOperator.EqualsField)
-            {
-                return p_Row.Table.Columns.Contains(m_sValue) && sField == ServerApplication.Field(p_Row, m_sValue);
             }
 
             return sField == m_sValue;
